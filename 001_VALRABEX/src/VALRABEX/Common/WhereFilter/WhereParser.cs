@@ -296,11 +296,11 @@ namespace VALRABEX.Common.WhereFilter {
 
                 case FilterQueryNodeType.StartsWith: 
                     FilterQueryNodeBinary fqStarts = q as FilterQueryNodeBinary;
-                    return MakeQuerySQL(fqStarts.Op1, dateMaker) + " LIKE '" + EscapeSQLSearch("" + fqStarts.Op2.Value, true, false) + "' "; 
+                    return MakeQuerySQL(fqStarts.Op1, dateMaker) + " LIKE '" + EscapeSQLSearch("" + fqStarts.Op2.Value, false, true) + "' "; 
 
                 case FilterQueryNodeType.EndsWith: 
                     FilterQueryNodeBinary fqEnds = q as FilterQueryNodeBinary;
-                    return MakeQuerySQL(fqEnds.Op1, dateMaker) + " LIKE '" + EscapeSQLSearch("" + fqEnds.Op2.Value, false, true) + "' "; 
+                    return MakeQuerySQL(fqEnds.Op1, dateMaker) + " LIKE '" + EscapeSQLSearch("" + fqEnds.Op2.Value, true, false) + "' "; 
 
                 case FilterQueryNodeType.String: 
                     return "'" + Util.EscapeSqlString("" + q.Value) +"'";
@@ -380,11 +380,11 @@ namespace VALRABEX.Common.WhereFilter {
         /// </summary>
         public static FilterQueryNodeMultiOp ParseSQLWhereClause(String expression)
         {
-            Stream s = new MemoryStream(Encoding.Default.GetBytes(expression));
             if (string.IsNullOrEmpty((expression??"").Trim()))
             {
                 return null;
             }
+            Stream s = new MemoryStream(Encoding.Default.GetBytes(expression));
 
             // parse
             WhereExpr.WhereExprLexer lexer = new WhereExpr.WhereExprLexer(new ANTLRInputStream(s));
