@@ -20,8 +20,16 @@ namespace GM.Sync {
 }
 
 namespace GM.Sync.Settings {
+  public enum ExchangeSyncDirection { ToCrm, ToExchange, TwoWay }
+
+  public enum EAExchangePullingMode { NoPulling, PullEvents, SubscribeEvents }
+
   public class GlobalOptions {
     public static GlobalOptions SharedInstance = new GlobalOptions();
+    public static bool VerboseSynchronizer;
+    public static bool VerboseEvents;
+
+    public EAExchangePullingMode ExchangePullingMode { get; set; } = EAExchangePullingMode.SubscribeEvents;
 
     // Folder that relative data paths (key files, user data) are resolved against
     public string SyncDataPath { get; set; } = Environment.CurrentDirectory;
@@ -34,6 +42,70 @@ namespace GM.Sync.Settings {
   public class ExchangeConnectionSettings {
     public string User { get; set; }
     public string Url { get; set; }
+  }
+
+  public class ExchangeSugarSyncSettings {
+    public string Id { get; set; }
+    // How often the CRM side of each sync setting is due
+    public TimeSpan SugarSchedule { get; set; }
+
+    public string GetSyncSettingsId() {
+      return Id;
+    }
+  }
+
+  // One user's sync: the mail server account and its sync settings
+  public class UserSyncSettings {
+    public object activeMailServerConnection;
+
+    public string ExchangeUserId { get; set; }
+    public ExchangeSugarSyncSettings ExchangeSugarSyncSettings { get; set; }
+    public List<SyncItemSetting> AllSyncSettings { get; } = new List<SyncItemSetting>();
+
+    public object ActiveConnection {
+      get { return activeMailServerConnection; }
+    }
+
+    public SyncItemSetting FindSyncItemSetting(string id) {
+      return AllSyncSettings.Find(s => s.GetFollowScope() == id);
+    }
+  }
+
+  // Which modules a sync setting joins, on which adapters
+  public class ExchangeSyncTemplate {
+    public string FromAdapter { get; set; }
+    public string FromModule { get; set; }
+    public string ToModule { get; set; }
+  }
+
+  // One module of a user synced between the mail server folder and the CRM
+  public class SyncItemSetting {
+    public class Folder {
+      public StringList Path { get; set; } = new StringList();
+    }
+
+    public string Id { get; set; }
+    public bool Enabled { get; set; }
+    public ExchangeSyncDirection SyncDirection { get; set; }
+    public ExchangeSyncTemplate Template { get; set; }
+    public Folder ExchangeFolder { get; } = new Folder();
+
+    public string FolderText {
+      get { return ExchangeFolder.Path.ToPath('/'); }
+    }
+
+    public ExchangeSyncTemplate GetTemplate() {
+      return Template;
+    }
+
+    public string GetScope() {
+      return Id;
+    }
+
+    // The scope under which this setting's folder monitors and watermarks are kept
+    public string GetFollowScope() {
+      return Id + ".follow";
+    }
   }
 
   public class LDisplayNameAttribute : DisplayNameAttribute {
