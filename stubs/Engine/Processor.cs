@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GM.Sync.Settings;
 using VALRABEX.Common.Builders;
+using VALRABEX.Common.Sync;
 using VALRABEX.Common.Utils;
 
 namespace GM.Sync.Processor {
@@ -51,12 +52,21 @@ namespace GM.Sync.Processor {
       }
     }
 
+    public UserSyncSettings SyncSettings { get; set; }
+    public Dictionary<string, SynchAdapter> Adapters { get; } = new Dictionary<string, SynchAdapter>();
     public HistoryStores History { get; } = new HistoryStores();
     public PendingQueue PendingItemQueue { get; } = new PendingQueue();
     public List<string> Statuses { get; } = new List<string>();
 
     public void OnStatus(string text) {
       Statuses.Add(text);
+    }
+
+    // Puts the item's replacement values into the adapter's options
+    public void SetOptions(SynchAdapter adapter, SyncItemSetting item, Dictionary<string, string> replacements) {
+      foreach (var pair in replacements) {
+        adapter.AdapterOptions[pair.Key] = pair.Value;
+      }
     }
   }
 

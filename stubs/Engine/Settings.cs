@@ -14,7 +14,11 @@ namespace GM.Sync {
     }
 
     public string ToPath(char separator) {
-      return string.Join("" + separator, this);
+      return string.Join("" + separator, (IEnumerable<string>)this);
+    }
+
+    public static implicit operator string(StringList list) {
+      return list.ToPath('/');
     }
   }
 }
@@ -28,14 +32,30 @@ namespace GM.Sync.Settings {
     public static GlobalOptions SharedInstance = new GlobalOptions();
     public static bool VerboseSynchronizer;
     public static bool VerboseEvents;
+    public static bool VerboseRules;
+    public static bool VerboseFieldValues;
+    public static bool VerboseSugarInfo;
 
     public EAExchangePullingMode ExchangePullingMode { get; set; } = EAExchangePullingMode.SubscribeEvents;
 
     // Folder that relative data paths (key files, user data) are resolved against
     public string SyncDataPath { get; set; } = Environment.CurrentDirectory;
 
+    // Folder that holds the shipped templates (syncdefs, ...)
+    public string TemplatesPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory;
+    public bool Modified { get; private set; }
+
     public string ResolveSyncDataPath(string path) {
       return Path.GetFullPath(Path.Combine(SyncDataPath, path));
+    }
+
+    public string ResolveTemplatesPath(string path) {
+      return Path.Combine(TemplatesPath, path);
+    }
+
+    // Marks the options as to be saved
+    public void SetModified() {
+      Modified = true;
     }
   }
 
@@ -46,6 +66,7 @@ namespace GM.Sync.Settings {
 
   public class ExchangeSugarSyncSettings {
     public string Id { get; set; }
+    public ExchangeConnectionSettings ExchangeConnectionSettings { get; set; } = new ExchangeConnectionSettings();
     // How often the CRM side of each sync setting is due
     public TimeSpan SugarSchedule { get; set; }
 
@@ -59,6 +80,7 @@ namespace GM.Sync.Settings {
     public object activeMailServerConnection;
 
     public string ExchangeUserId { get; set; }
+    public string SugarUserId { get; set; }
     public ExchangeSugarSyncSettings ExchangeSugarSyncSettings { get; set; }
     public List<SyncItemSetting> AllSyncSettings { get; } = new List<SyncItemSetting>();
 
@@ -68,6 +90,16 @@ namespace GM.Sync.Settings {
 
     public SyncItemSetting FindSyncItemSetting(string id) {
       return AllSyncSettings.Find(s => s.GetFollowScope() == id);
+    }
+
+    // The user's time zone is the machine's
+    public TimeZoneInfo GetTimeZone() {
+      return TimeZoneInfo.Local;
+    }
+
+    // A path in the user's own data folder
+    public string ResolveDataItemPath(string path) {
+      return GlobalOptions.SharedInstance.ResolveSyncDataPath(Path.Combine(ExchangeUserId, path));
     }
   }
 
@@ -85,6 +117,7 @@ namespace GM.Sync.Settings {
     }
 
     public string Id { get; set; }
+    public UserSyncSettings UserSyncSettings { get; set; }
     public bool Enabled { get; set; }
     public ExchangeSyncDirection SyncDirection { get; set; }
     public ExchangeSyncTemplate Template { get; set; }
@@ -93,6 +126,13 @@ namespace GM.Sync.Settings {
     public string FolderText {
       get { return ExchangeFolder.Path.ToPath('/'); }
     }
+
+    // Prepares the setting to sync once its folder is resolved
+    public void Init() {
+      Initialized = true;
+    }
+
+    public bool Initialized { get; private set; }
 
     public ExchangeSyncTemplate GetTemplate() {
       return Template;

@@ -1,5 +1,5 @@
 // Stand-in for Google's Calendar API client (Google.Apis.Calendar.v3), which is not served here.
-// The account's calendars are kept in memory.
+// The account's calendars and their events are kept in memory.
 using System.Collections.Generic;
 using System.Linq;
 using Google.Apis.Calendar.v3.Data;
@@ -18,14 +18,18 @@ namespace Google.Apis.Calendar.v3 {
     public CalendarService(BaseClientService.Initializer initializer) {
       CalendarList = new CalendarListResource(Account);
       Calendars = new CalendarsResource(Account);
+      Events = new EventsResource(Account);
     }
 
     public CalendarListResource CalendarList { get; private set; }
     public CalendarsResource Calendars { get; private set; }
+    public EventsResource Events { get; private set; }
   }
 
   public class CalendarAccount {
     public List<Data.Calendar> Calendars = new List<Data.Calendar>();
+    // Events by calendar id
+    public Dictionary<string, List<Event>> Events = new Dictionary<string, List<Event>>();
     public int LastId = 0;
   }
 
@@ -52,9 +56,27 @@ namespace Google.Apis.Calendar.v3 {
       });
     }
   }
+
+  public class EventsResource {
+    readonly CalendarAccount account;
+    public EventsResource(CalendarAccount account) { this.account = account; }
+
+    public Request<string> Delete(string calendarId, string eventId) {
+      return new Request<string>(() => {
+        List<Event> events;
+        if (account.Events.TryGetValue(calendarId, out events)) events.RemoveAll(e => e.Id == eventId);
+        return "";
+      });
+    }
+  }
 }
 
 namespace Google.Apis.Calendar.v3.Data {
+  public class Event {
+    public string Id { get; set; }
+    public string Summary { get; set; }
+  }
+
   public class Calendar {
     public string Id { get; set; }
     public string Summary { get; set; }

@@ -1,5 +1,5 @@
 // Stand-in for Google's GData contacts client (Google.GData.*, Google.Contacts), which is not
-// served here. The account's contact groups are kept in memory.
+// served here. The account's contact groups and contacts are kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,8 +43,14 @@ namespace Google.Contacts {
     public string SystemGroup { get; set; }
   }
 
+  public class Contact {
+    public string Id { get; set; }
+    public string Name { get; set; }
+  }
+
   public class ContactsAccount {
     public List<Group> Groups = new List<Group>();
+    public List<Contact> Contacts = new List<Contact>();
     public int LastId = 0;
   }
 
@@ -66,6 +72,10 @@ namespace Google.Contacts {
       entry.Id = feedUri.AbsoluteUri.Replace("/full", "/base/") + (++Account.LastId);
       Account.Groups.Add(entry);
       return entry;
+    }
+
+    public void Delete(Contact entry) {
+      Account.Contacts.RemoveAll(c => c.Id == entry.Id);
     }
   }
 }

@@ -137,6 +137,10 @@ namespace Google.Apis.Gmail.v1 {
         return new Request<Message>(() => box.Messages.FirstOrDefault(m => m.Id == id) ?? throw GmailMailbox.NotFound("message " + id));
       }
 
+      public Request<string> Delete(string userId, string id) {
+        return new Request<string>(() => box.Messages.RemoveAll(m => m.Id == id) > 0 ? "" : throw GmailMailbox.NotFound("message " + id));
+      }
+
       public ListRequest List(string userId) {
         return new ListRequest(box);
       }

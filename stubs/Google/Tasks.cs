@@ -1,5 +1,5 @@
 // Stand-in for Google's Tasks API client (Google.Apis.Tasks.v1), which is not served here.
-// The account's task lists are kept in memory.
+// The account's task lists and their tasks are kept in memory.
 using System.Collections.Generic;
 using System.Linq;
 using Google.Apis.Services;
@@ -17,13 +17,17 @@ namespace Google.Apis.Tasks.v1 {
 
     public TasksService(BaseClientService.Initializer initializer) {
       Tasklists = new TasklistsResource(Account);
+      Tasks = new TasksResource(Account);
     }
 
     public TasklistsResource Tasklists { get; private set; }
+    public TasksResource Tasks { get; private set; }
   }
 
   public class TasksAccount {
     public List<TaskList> TaskLists = new List<TaskList>();
+    // Tasks by task list id
+    public Dictionary<string, List<Task>> Tasks = new Dictionary<string, List<Task>>();
     public int LastId = 0;
   }
 
@@ -43,9 +47,27 @@ namespace Google.Apis.Tasks.v1 {
       });
     }
   }
+
+  public class TasksResource {
+    readonly TasksAccount account;
+    public TasksResource(TasksAccount account) { this.account = account; }
+
+    public Request<string> Delete(string tasklist, string task) {
+      return new Request<string>(() => {
+        List<Task> tasks;
+        if (account.Tasks.TryGetValue(tasklist, out tasks)) tasks.RemoveAll(t => t.Id == task);
+        return "";
+      });
+    }
+  }
 }
 
 namespace Google.Apis.Tasks.v1.Data {
+  public class Task {
+    public string Id { get; set; }
+    public string Title { get; set; }
+  }
+
   public class TaskList {
     public string Id { get; set; }
     public string Title { get; set; }
