@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
@@ -100,5 +101,13 @@ public class WhereParserTests {
         Assert.Equal("2014-05-08 13:45", DTUtils.makeSugarDateTime(new DateTime(2014, 5, 8, 13, 45, 0), "1900-01-01 00:00"));
         Assert.Equal("p = 3.70", Sql("p = 3.70"));
         Assert.Equal("{\"$and\":[{\"p\":3.7},{\"n\":7}]}", Json("p = 3.70 AND n = 007"));
+        Assert.Equal("name = 'Zo\u00eb'", Sql("name = 'Zo\u00eb'"));
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            Assert.Equal("[{\"p\":3.7}]", Json("p = 3.70"));
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

@@ -184,7 +184,7 @@ namespace VALRABEX.Common.WhereFilter {
                         return new JValue(intVal);
                     }
                     double realVal = 0;
-                    if (double.TryParse("" + q.Value, NumberStyles.Any, CultureInfo.CurrentCulture, out realVal))
+                    if (double.TryParse("" + q.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out realVal))
                     {
                         return new JValue(realVal);
                     }
@@ -384,7 +384,7 @@ namespace VALRABEX.Common.WhereFilter {
             {
                 return null;
             }
-            Stream s = new MemoryStream(Encoding.Default.GetBytes(expression));
+            Stream s = new MemoryStream(Encoding.UTF8.GetBytes(expression));
 
             // parse
             WhereExpr.WhereExprLexer lexer = new WhereExpr.WhereExprLexer(new ANTLRInputStream(s));
