@@ -137,6 +137,9 @@ public class MonitorTests {
     public void CrmItemsQueueWhenDue() {
         processor.History[user].SetPullWatermark("calendar.follow", Helpers.Email, "", DateTime.Now);
         monitor.StartMonitoring();
+        // restarted, as after a failed pull
+        monitor.StopMonitoring();
+        monitor.StartMonitoring();
         monitor.CheckCrmItems();
         var pending = Assert.Single(processor.PendingItemQueue);
         Assert.Equal("Ready", pending.Reason);

@@ -240,11 +240,15 @@ namespace GoogleAdapterNS
                         }
 
                         credential = new ServiceAccountCredential(initer.FromCertificate(certificate));
-                        // When no token is granted, the services stay unset and the method still
-                        // returns true, while IsConnected stays false.
+                        // When no token is granted, the services stay unset and the connection fails.
                         if (((ServiceAccountCredential)credential).RequestAccessTokenAsync(CancellationToken.None).Result)
                         {
                             ConnectServicesForCredentials();
+                        }
+                        else
+                        {
+                            LastError = "No access token was granted";
+                            return false;
                         }
                     }
 

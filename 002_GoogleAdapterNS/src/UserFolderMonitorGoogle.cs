@@ -79,6 +79,7 @@ namespace GoogleAdapterNS {
     public void StartMonitoringImpl() {
 
       History = Processor.History[User];
+      CrmSyncItems.Clear();
 
       foreach (SyncItemSetting syncItem in User.AllSyncSettings) {
         if (!syncItem.Enabled) {
